@@ -3,6 +3,8 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
 
+namespace Quabenor.DesktopSDK.AFP
+{
 public enum DocMountType
 {
 	DocMountDir = 0,
@@ -15,8 +17,6 @@ public enum DocOpenMode
 	DocOpenReadWrite = 1
 }
 
-namespace Quabenor.DesktopSDK.AFP
-{
 	public class LSDocument: AFPObject , IDisposable 
 	{
    
