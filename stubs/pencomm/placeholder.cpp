@@ -1,0 +1,1 @@
+// Stand-in for PenCommSdk.dll: see pens.h.
