@@ -61,3 +61,6 @@ inline std::string pen_folder(int handle)
     std::string p = pens_root() + "/" + s;
     return stat(p.c_str(), &st) == 0 && S_ISDIR(st.st_mode) ? p : "";
 }
+
+// Appends one line to the library's log while logging is on (pcConfigureLogging; in events.cpp).
+void pens_log(const char* fmt, ...);

@@ -356,7 +356,7 @@ namespace Quabenor.DesktopSDK.AFP {
         private static extern IntPtr stdFileOpenOutputStream(string izFileName);
 
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", EntryPoint = "ostrCreate", CharSet = CharSet.Ansi, SetLastError = true)]
-        private static extern IntPtr ostrCreate(out LSWriteFunc ipWriteFunc, IntPtr ipContext, out OutputStreamCloseFunc ipClose);
+        private static extern IntPtr ostrCreate(LSWriteFunc ipWriteFunc, IntPtr ipContext, OutputStreamCloseFunc ipClose);
 
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", EntryPoint = "ostrClose", CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern void ostrClose(ref IntPtr ipptStream);
@@ -400,9 +400,11 @@ namespace Quabenor.DesktopSDK.AFP {
             }
         }
 
-        public OutputStream(out LSWriteFunc writefunc, IntPtr context, out OutputStreamCloseFunc close) {
+        private Delegate[] callbacks; // native code calls them until the stream is closed
+        public OutputStream(LSWriteFunc writefunc, IntPtr context, OutputStreamCloseFunc close) {
             ownsdata = true;
-            ptr = ostrCreate(out writefunc, context, out close);
+            callbacks = new Delegate[] { writefunc, close };
+            ptr = ostrCreate(writefunc, context, close);
             if(ptr == IntPtr.Zero) { throw new AFPException("Object Construction Failed"); }
         }
 

@@ -141,15 +141,15 @@ namespace Quabenor.DesktopSDK.AFP
 		public static bool PrintHasPDLSupport(int pdl, int printerindex, out int errorcode) { return afdPrintHasPDLSupport(pdl,printerindex,out errorcode); }
 		public static bool PrintGDIDriverSupportsLSTech(int printerindex, out int version, out int errorcode) { return afdPrintGDIDriverSupportsLSTech(printerindex,out version, out errorcode); }
 		public static int Print(string afdfilename, int numberofcopies, int printerindex, string optionalparams, License licenses, int nbroflicenses) 
-		{ return afdPrint(afdfilename, numberofcopies, printerindex, optionalparams, ref licenses.ptr, nbroflicenses); }
+		{ return afdPrint(afdfilename, numberofcopies, printerindex, optionalparams, ref (licenses ?? new License(IntPtr.Zero)).ptr, nbroflicenses); }
 		public static int PrintSpecified(string afdfilename, int startpage, int endpage, int startcopy, int endcopy, int printerindex, string optionalparams, License licenses, int nbroflicenses) 
-		{ return afdPrintSpecified(afdfilename, startpage, endpage, startcopy, endcopy, printerindex, optionalparams, ref licenses.ptr, nbroflicenses); }
+		{ return afdPrintSpecified(afdfilename, startpage, endpage, startcopy, endcopy, printerindex, optionalparams, ref (licenses ?? new License(IntPtr.Zero)).ptr, nbroflicenses); }
 		public static int PrintGeneratePostscript(string afdfilename, int startpage, int endpage, int startcopy, int endcopy, string postscriptfilename, string optionalparams, License licenses, int nbroflicenses) 
-		{ return afdPrintGeneratePostscript(afdfilename, startpage, endpage, startcopy, endcopy, postscriptfilename, optionalparams, ref licenses.ptr, nbroflicenses); }
+		{ return afdPrintGeneratePostscript(afdfilename, startpage, endpage, startcopy, endcopy, postscriptfilename, optionalparams, ref (licenses ?? new License(IntPtr.Zero)).ptr, nbroflicenses); }
 		public static int PrintGeneratePDF(string afdfilename, int startpage, int endpage, int startcopy, int endcopy, string pdffilename, string optionalparams, License licenses, int nbroflicenses) 
-		{ return afdPrintGeneratePDF(afdfilename, startpage, endpage, startcopy, endcopy, pdffilename, optionalparams, ref licenses.ptr, nbroflicenses); }
+		{ return afdPrintGeneratePDF(afdfilename, startpage, endpage, startcopy, endcopy, pdffilename, optionalparams, ref (licenses ?? new License(IntPtr.Zero)).ptr, nbroflicenses); }
 		public static int PrintGenerateEPS(string afdfilename, int page, int copy, string epsoutputfilename, string optionalparams, License licenses, int nbroflicenses)
-		{ return afdPrintGenerateEPS(afdfilename, page, copy, epsoutputfilename, optionalparams, ref licenses.ptr, nbroflicenses); }
+		{ return afdPrintGenerateEPS(afdfilename, page, copy, epsoutputfilename, optionalparams, ref (licenses ?? new License(IntPtr.Zero)).ptr, nbroflicenses); }
 		public static bool PrintGetModuleVersion(out string versionbuf) 
 		{ 
 			StringBuilder SBversionbuf = new StringBuilder(256);

@@ -27,7 +27,10 @@ namespace Quabenor.DesktopSDK.AFP
 
 		public StrokeStream(InputStream stream) { ownsdata = true; ptr = stcOpenReadStream(stream.ptr); if(ptr == IntPtr.Zero) throw new AFPException("Object Construction Failed"); }
 		public StrokeStream(OutputStream stream) { ownsdata = true; ptr = stcOpenWriteStream(stream.ptr); if(ptr == IntPtr.Zero) throw new AFPException("Object Construction Failed"); }
-		public StrokeStream(LSWriteFunc writefunc, IntPtr userdata, LSSeekFunc seekfunc) { ownsdata = true; ptr = stcOpenWriteStreamAppend(writefunc, userdata, seekfunc); if(ptr == IntPtr.Zero) throw new AFPException("Object Construction Failed"); }
+		public StrokeStream(LSWriteFunc writefunc, IntPtr userdata, LSSeekFunc seekfunc) { this.writefunc = writefunc; this.seekfunc = seekfunc; ownsdata = true; ptr = stcOpenWriteStreamAppend(writefunc, userdata, seekfunc); if(ptr == IntPtr.Zero) throw new AFPException("Object Construction Failed"); }
+		// native code calls these as long as the stream lives
+		private LSWriteFunc writefunc;
+		private LSSeekFunc seekfunc;
 		public void DestroyStream() 
 		{
 			ownsdata = false;

@@ -54,6 +54,8 @@ namespace Quabenor.DesktopSDK.PenComm
             }
         }
         
+        private PenAPI.DataCallback dataCallback;
+
         #region per-app methods
         /// <summary>
         /// This method sets the list of pen types for which pen service should automatically install pen.
@@ -126,7 +128,7 @@ namespace Quabenor.DesktopSDK.PenComm
         /// <returns>0 to stop listing registered apps, 1 to continue listing</returns>
         
         int RegAppCallback(AppHandle appHandle,
-                               [In][Out][MarshalAs(UnmanagedType.LPStruct)] RegAppInfo regAppInfo,
+                               RegAppInfo regAppInfo,
                                IntPtr userData)
         {
             // Retrieve list from user data
@@ -178,6 +180,7 @@ namespace Quabenor.DesktopSDK.PenComm
             try
             {
                 GCHandle handle = GCHandle.Alloc(userData);
+                this.dataCallback = dataCallback;   // held by the native library
                 return SmartpenExceptions.HandleResponse(PenAPI.pcRegisterDataCallback(appHandle,dataCallback,GCHandle.ToIntPtr(handle)));
             }
             catch (Win32Exception e)
@@ -241,7 +244,7 @@ namespace Quabenor.DesktopSDK.PenComm
         /// <param name="regPackageInfo">package info</param>
         /// <param name="userData">user data</param>
         private int RegPackageCallback(PackageHandle packageHandle,
-                        [In][Out][MarshalAs(UnmanagedType.LPStruct)] RegPackageInfo regPackageInfo,
+                        RegPackageInfo regPackageInfo,
                         IntPtr userData)
         {
             // Retrieve list from user data

@@ -111,6 +111,8 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
             return SmartpenExceptions.HandleResponse(PenAPI.pcGetRealtimeDebug(penHandle, serviceHandle, fileName, filterJava));
         }
 
+        private static PenAPI.RealtimeDebugCallback realtimeDebugCallback;
+
         /// <summary>
         /// Retrieves the real time Diagnostics and Debug information from the target pen
         /// via a callback mechanism.
@@ -121,6 +123,7 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
         /// <param name="userData">User data passed back in the callback</param>
         public static bool RealtimeDebug(PenHandle penHandle, ServiceHandle serviceHandle, PenAPI.RealtimeDebugCallback debugCallback, IntPtr userData)
         {
+            realtimeDebugCallback = debugCallback;   // held by the native library until the connection closes
             return SmartpenExceptions.HandleResponse(PenAPI.pcRealtimeDebug(penHandle, serviceHandle, debugCallback, userData));
         }
 

@@ -19,9 +19,9 @@ namespace Quabenor.DesktopSDK.AFP
 
   [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", CharSet=CharSet.Ansi, SetLastError=true)]
   private static extern IntPtr istrCreate(
-   [MarshalAs(UnmanagedType.FunctionPtr)] out LSReadFunc ipReadFunc,
+   [MarshalAs(UnmanagedType.FunctionPtr)] LSReadFunc ipReadFunc,
    IntPtr ipContext,
-   [MarshalAs(UnmanagedType.FunctionPtr)] out InputStreamCloseFunc ipClose);
+   [MarshalAs(UnmanagedType.FunctionPtr)] InputStreamCloseFunc ipClose);
 
   [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", CharSet=CharSet.Ansi, SetLastError=true)]
   private static extern void istrClose(ref IntPtr ipptStream);
@@ -71,10 +71,12 @@ namespace Quabenor.DesktopSDK.AFP
    }
   }
 
-  public InputStream(out LSReadFunc readfunc, IntPtr context, out InputStreamCloseFunc close)
+  private Delegate[] callbacks; // native code calls them until the stream is closed
+  public InputStream(LSReadFunc readfunc, IntPtr context, InputStreamCloseFunc close)
   {
    ownsdata = true;
-   ptr = istrCreate(out readfunc, context, out close);
+   callbacks = new Delegate[] { readfunc, close };
+   ptr = istrCreate(readfunc, context, close);
    if( ptr == IntPtr.Zero )
    {
     throw new AFPException("Object Construction Failed");

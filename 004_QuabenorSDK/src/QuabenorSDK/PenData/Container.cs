@@ -92,7 +92,7 @@ namespace Quabenor.DesktopSDK.PenData
             } catch (Exception) {
                 // try penlet data container
                 try {
-					afFileContext = new AFFileContext(path, DocMountType.MT_REDUNDANCY, DocOpenMode.O_READONLY);
+					afFileContext = new AFFileContext(path, DocMountType.DocMountZip, DocOpenMode.DocOpenRead);
                 } catch {
                 	throw new IOException(path + " does not seem to be a valid container");
                 }
@@ -138,7 +138,7 @@ namespace Quabenor.DesktopSDK.PenData
             Container cont = new Container();
 
             try {
-                cont.afFileContext = new AFFileContext(path, DocMountType.MT_REDUNDANCY);
+                cont.afFileContext = new AFFileContext(path, DocMountType.DocMountZip);
                 cont.mainfest = new Manifest();
             } catch (Exception e){
                 throw new IOException("Unable to create " + path);

@@ -102,7 +102,7 @@ namespace Quabenor.DesktopSDK.PenData
                     String serial = p.GetFileName();
                     UInt64 penId = 0;
                     try {
-                        PenId.SerialToId(serial, ref penId);
+                        PenId.SerialToId(serial, out penId);
                     } catch {
                         // do not include as device if not devide id
                     }

@@ -4,6 +4,8 @@ using System.Drawing.Drawing2D;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Quabenor.DesktopSDK.AFP;
+using Point = System.Drawing.Point;
+using Rectangle = System.Drawing.Rectangle;
 
 namespace Quabenor.DesktopSDK.PenData.Drawing
 {
@@ -115,9 +117,8 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
 
             foreach (StrokeOwner so in page)
             {
-                graphicsPaths = new GraphicsPath[so.Strokes.GetSuper().GetNumberOfShapes()];
-
-                int i = 0;
+                int i = graphicsPaths.Length;
+                Array.Resize(ref graphicsPaths, i + so.Strokes.GetSuper().GetNumberOfShapes());
                 foreach (KeyValuePair<long, Stroke> strokeentry in so.Strokes)
                 {
                     Shape shape = strokeentry.Value;
@@ -225,7 +226,7 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
 
             Image newImage = new Bitmap(newwidth, newheight);
             Graphics g = Graphics.FromImage(newImage);
-            g.ScaleTransform((float)inch, (float)inch);
+            g.ScaleTransform((float)scale, (float)scale);
 
             this.Render(g);
             return newImage;

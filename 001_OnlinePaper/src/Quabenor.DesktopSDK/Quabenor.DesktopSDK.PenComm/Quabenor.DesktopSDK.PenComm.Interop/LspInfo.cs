@@ -1,0 +1,12 @@
+using System.Runtime.InteropServices;
+
+namespace Quabenor.DesktopSDK.PenComm.Interop
+{
+    /// <summary>
+    /// A penlet of a change list (ChangeListCallback).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    public class LspInfo
+    {
+    }
+}

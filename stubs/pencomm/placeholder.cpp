@@ -1,1 +1,0 @@
-// Stand-in for PenCommSdk.dll: see pens.h.
