@@ -99,6 +99,7 @@ namespace HandSpyInstaller
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.SystemColors.Control;
+            this.Text = "HandSpy Installer";
             this.ClientSize = new System.Drawing.Size(229, 174);
             this.ControlBox = false;
             this.Controls.Add(this.progressBar1);
@@ -108,7 +109,6 @@ namespace HandSpyInstaller
             this.Controls.Add(this.browseAFDButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.Name = "Form1";
-            this.Text = "HandSpy Installer";
             this.ResumeLayout(false);
 
         }
