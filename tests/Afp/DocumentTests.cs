@@ -8,9 +8,17 @@ namespace Quabenor.DesktopSDK.Tests.Afp
 {
     public class DocumentTests
     {
+        // every AFP test's files, under one folder that each run empties first
+        static readonly string root = Path.Combine(Path.GetTempPath(), "quabenor-afp-tests");
+
+        static DocumentTests()
+        {
+            if (Directory.Exists(root)) Directory.Delete(root, true);
+        }
+
         internal static string Temp(string name)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "afpdoc-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(root, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return Path.Combine(dir, name);
         }

@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using Quabenor.DesktopSDK.AFP;
 using Xunit;
+using static Quabenor.DesktopSDK.Tests.Afp.DocumentTests;
 
 namespace Quabenor.DesktopSDK.Tests.Afp
 {
     public class GeoTests
     {
-        static string Temp(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "afpgeo-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
-
         static long Id(ushort id) { return new RegionId(id, 0, 0, false, true).longId; }
 
         [Fact]

@@ -4,18 +4,12 @@ using System.IO;
 using System.Text;
 using Quabenor.DesktopSDK.AFP;
 using Xunit;
+using static Quabenor.DesktopSDK.Tests.Afp.DocumentTests;
 
 namespace Quabenor.DesktopSDK.Tests.Afp
 {
     public class GfxTests
     {
-        static string Temp(string name)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "afpgfx-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return Path.Combine(dir, name);
-        }
-
         static List<string> Describe(GraphicsCollection gc)
         {
             var all = new List<string>();
