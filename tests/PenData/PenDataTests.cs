@@ -136,8 +136,15 @@ namespace Quabenor.DesktopSDK.Tests.PenData
         {
             var doc = new Document(Afd());
             string png = Path.Combine(dir, "page.png");
-            using (var rendered = new Renderer(doc).RenderToImage(200))
+            var renderer = new Renderer(doc);
+            using (var rendered = renderer.RenderToImage(200))
                 rendered.Save(png, ImageFormat.Png);
+            renderer.PageNumber = 1;
+            using (var two = (Bitmap)renderer.RenderToImage(200))   // the strokes of both pens
+            {
+                Assert.Contains(Enumerable.Range(215, 12).Select(x => two.GetPixel(x, 221)), p => p.B > 200 && p.R < 60);
+                Assert.Contains(Enumerable.Range(584, 12).Select(x => two.GetPixel(x, 221)), p => p.B > 200 && p.R < 60);
+            }
             doc.Close();
             using (var image = new Bitmap(png))
             {
