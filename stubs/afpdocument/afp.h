@@ -34,6 +34,7 @@ bool afp_file_read(void* owner, const std::string& name, std::string& data);
 int afp_file_write(void* owner, const std::string& name, const std::string& data); // LS_OK, LS_ILLEGAL_MODE when read-only
 bool afp_file_remove(void* owner, const std::string& name);
 std::vector<std::string> afp_file_list(void* owner, const std::string& folder); // every file below folder
+void* afp_file_context(void* owner); // the AFFileContext handle of the document that owner belongs to
 
 // The page behind a PageTemplate or PageInstance handle (copy is 0 for a template); its area
 // (region) and graphics files are names inside the document.

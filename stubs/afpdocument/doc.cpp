@@ -163,14 +163,20 @@ bool Store::isDir(const std::string& name)
 
 // ---- owners: document, AFD, file context, page template, page instance ----
 
+void* afp_file_context(void* owner)
+{
+    if (auto fc = afp_as<FileCtx>(owner)) return fc;
+    if (auto afd = afp_as<Afd>(owner)) return &afd->fc;
+    if (auto doc = afp_as<Doc>(owner)) return &doc->afd.fc;
+    if (auto pt = afp_as<PageT>(owner)) return afp_file_context(pt->parent);
+    if (auto pi = afp_as<PageI>(owner)) return afp_file_context(pi->parent);
+    return nullptr;
+}
+
 Store* store_of(void* owner)
 {
-    if (auto fc = afp_as<FileCtx>(owner)) return fc->st;
-    if (auto afd = afp_as<Afd>(owner)) return afd->fc.st;
-    if (auto doc = afp_as<Doc>(owner)) return doc->afd.fc.st;
-    if (auto pt = afp_as<PageT>(owner)) return store_of(pt->parent);
-    if (auto pi = afp_as<PageI>(owner)) return store_of(pi->parent);
-    return nullptr;
+    FileCtx* fc = (FileCtx*)afp_file_context(owner);
+    return fc ? fc->st : nullptr;
 }
 
 bool afp_file_read(void* owner, const std::string& name, std::string& data)

@@ -331,7 +331,7 @@ static Trans* filter(bool anyPen, uint64_t pen, bool anyPage, uint64_t page, con
 static TList* load_list(void* fc, const Trans* f)
 {
     TList* tl = new TList;
-    tl->fc = fc;
+    tl->fc = afp_file_context(fc);
     for (auto& name : afp_file_list(fc, "data")) {
         Trans* t = parse_path(name.compare(0, 5, "data/") ? "data/" + name : name);
         if (t && (!f || matches(f, t))) tl->list.push_back(t);

@@ -15,12 +15,9 @@
 #include <thread>
 #include "pens.h"
 
-enum { LS_OK = 0, LS_ILLEGAL_ARGUMENT = -4, LS_FILE_OPEN_ERROR = -5, LS_DATA_INVALID = -6, LS_IO_ERROR = -7,
-       LS_PEN_NOTFOUND = -102 };
 enum { PenEventAttached = 1, PenEventDetached = 2 };
 
 typedef void (*PenEventCallback)(int penHandle, int eventType, int dataSize, void* data, void* userData);
-typedef int (*ProgressCallback)(int penHandle, uint64_t total, uint64_t progress, void* userData);
 
 // PackageInfo.cs field for field (MAX_PACKAGE_* of PenAPI.cs).
 struct PackageInfo {

@@ -20,12 +20,8 @@
 
 namespace fs = std::filesystem;
 
-enum { LS_OK = 0, LS_ILLEGAL_ARGUMENT = -4, LS_FILE_OPEN_ERROR = -5, LS_IO_ERROR = -7, LS_PEN_NOTFOUND = -102,
-       LS_PEN_STATE_INVALID = -103, LS_PEN_SERVICE_INVALID = -104, LS_DFU_STATE_INVALID = -204,
-       LS_DFU_FILE_INVALID = -206, LS_SERVICE_UNKNOWN_CMD = -401 };
 enum { PenStateNormal = 1, PenStateDfu = 3, PenStateRemoved = 6 };
 
-typedef int (*ProgressCallback)(int penHandle, uint64_t total, uint64_t progress, void* userData);
 typedef int (*RealtimeDebugCallback)(int penHandle, const char* buffer, int size, void* userData);
 
 // The records of PenAPI.cs, field for field.

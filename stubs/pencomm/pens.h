@@ -11,6 +11,13 @@
 #include <sys/stat.h>
 #include "../penserial.h"
 
+// PenAPI.PenResponseCode values that the stand-in answers
+enum { LS_OK = 0, LS_ILLEGAL_ARGUMENT = -4, LS_FILE_OPEN_ERROR = -5, LS_DATA_INVALID = -6, LS_IO_ERROR = -7,
+       LS_PEN_NOTFOUND = -102, LS_PEN_STATE_INVALID = -103, LS_PEN_SERVICE_INVALID = -104,
+       LS_DFU_STATE_INVALID = -204, LS_DFU_FILE_INVALID = -206, LS_SERVICE_UNKNOWN_CMD = -401 };
+
+typedef int (*ProgressCallback)(int penHandle, uint64_t total, uint64_t progress, void* userData);
+
 inline std::string pens_root() { const char* r = getenv("QUABENOR_PENS"); return r ? r : ""; }
 
 inline std::mutex& pens_lock() { static std::mutex m; return m; }

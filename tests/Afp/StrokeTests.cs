@@ -48,7 +48,7 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.Equal(2, tl.GetNumberOfTransactions());
             foreach (Transaction x in tl) Assert.Equal((pa, pen), (x.GetPage(), x.GetPenId()));
 
-            AFFileContext fc = doc.GetReferenceToAFD().GetFileContext();
+            AFFileContext fc = tl.GetReferenceToAFFC();   // the document's, for a list made from a page
             Assert.Equal(3, new TransactionList(fc, new Transaction()).GetNumberOfTransactions());
             var all = new TransactionList(fc, Transaction.CreateFilterAllStrokesOnPage(pa));
             Assert.Equal(3, Read(new StrokeCollection(all)).Count);
