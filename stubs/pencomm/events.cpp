@@ -96,11 +96,6 @@ static std::vector<std::string> packages(const std::string& pen)
     return out;
 }
 
-static void copy_text(char* to, int size, const std::string& from)
-{
-    snprintf(to, size, "%s", from.c_str());
-}
-
 extern "C" {
 
 int pcConfigureLogging(int enable, const char* logFile)

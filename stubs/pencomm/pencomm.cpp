@@ -46,11 +46,6 @@ static std::map<int, int> services, states;   // service -> pen, pen -> state wh
 static std::vector<DebugSink> sinks;
 static int nextApp = 1, nextPackage = 1, nextService = 1, autoLaunch;
 
-static void copy_text(char* to, int size, const std::string& from)
-{
-    if (to && size > 0) snprintf(to, size, "%s", from.c_str());
-}
-
 static std::map<std::string, std::string> read_keys(const std::string& file)
 {
     std::map<std::string, std::string> keys;

@@ -2,6 +2,7 @@
 // pen, named by its serial (stubs/penserial.h). A pen's handle is a small number given out in the
 // order that serials are first seen, and stays the same while the library is loaded.
 #pragma once
+#include <cstdio>
 #include <cstdlib>
 #include <map>
 #include <mutex>
@@ -17,6 +18,12 @@ enum { LS_OK = 0, LS_ILLEGAL_ARGUMENT = -4, LS_FILE_OPEN_ERROR = -5, LS_DATA_INV
        LS_DFU_STATE_INVALID = -204, LS_DFU_FILE_INVALID = -206, LS_SERVICE_UNKNOWN_CMD = -401 };
 
 typedef int (*ProgressCallback)(int penHandle, uint64_t total, uint64_t progress, void* userData);
+
+// Copies text into a caller's buffer of the given size, cut to fit.
+inline void copy_text(char* to, int size, const std::string& from)
+{
+    if (to && size > 0) snprintf(to, size, "%s", from.c_str());
+}
 
 inline std::string pens_root() { const char* r = getenv("QUABENOR_PENS"); return r ? r : ""; }
 
