@@ -76,7 +76,7 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             Assert.Equal("Notebook A", notebook.Name);
             Assert.Equal(Serial, notebook.PenId.ToString());
             var grids = new LSFile(notebook.FileContext, notebook.Path + "/grids").Cast<LSFile>().Select(f => f.GetFileName());
-            Assert.Equal(new[] { "bad", "g0" }, grids.OrderBy(n => n));
+            Assert.Equal(new[] { "bad", "g0", "negative" }, grids.OrderBy(n => n));
 
             var grid = new GridInfo("g0", notebook);
             Assert.Equal(GridInfo.GRID_FILE_MAGIC, grid.HeaderMagic);
@@ -105,6 +105,7 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             var c = new Container(PenletArchive());
             NotebookInfo notebook = new PaperReplayData(c.PenletData).Notebooks[0];
             Assert.Contains("headerMagic", Assert.ThrowsAny<Exception>(() => new GridInfo("bad", notebook)).Message);
+            Assert.Contains("Invalid dimension", Assert.ThrowsAny<Exception>(() => new GridInfo("negative", notebook)).Message);
             Assert.Contains("Invalid grid file", Assert.ThrowsAny<Exception>(() => new GridInfo("missing", notebook)).Message);
         }
 
@@ -128,6 +129,28 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             PatternPage page = doc.GetPatternPage(1, 0);
             Assert.Equal(new[] { new PenId(Serial).id, new PenId(Serial2).id }, page.Pens.Keys.OrderBy(k => k));
             Assert.Empty(doc.GetPatternPage(0, 1).Pens);
+            c.Close();
+        }
+
+        [Fact]
+        public void PagesAreFoundByTheirNumbersWhenTheyDoNotStartAtZero()
+        {
+            string path = Path.Combine(dir, "gaps.afd");
+            LSDocument made = LSDocument.CreateNewDoc(path, DocMountType.DocMountZip);
+            made.AddPageTemplate(1, 4961, 7016, true, false);
+            made.AddPageTemplate(3, 2000, 1000, true, false);
+            made.SaveAndClose();
+
+            var c = new Container(path);
+            Assert.True(c.IsDocument());
+            List<Page> pages = c.Document.Pages;
+            Assert.Equal(4, pages.Count);
+            Assert.Null(pages[0]);
+            Assert.Null(pages[2]);
+            Assert.Equal((4961, 7016), (pages[1].PageWidth, pages[1].PageHeight));
+            Assert.Equal((2000, 1000), (pages[3].PageWidth, pages[3].PageHeight));
+            using (var image = new Renderer(c.Document) { PageNumber = 3 }.RenderToImage(200))
+                Assert.Equal((591, 295), (image.Width, image.Height));
             c.Close();
         }
 
@@ -183,6 +206,7 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             return Archive("penlet.zip",
                 (Instance + "Notebook A/grids/g0", Grid(GridInfo.GRID_FILE_MAGIC)),
                 (Instance + "Notebook A/grids/bad", Grid(0xBEEF)),
+                (Instance + "Notebook A/grids/negative", Grid(GridInfo.GRID_FILE_MAGIC, -1)),
                 (Instance + "settings.txt", Encoding.ASCII.GetBytes("volume=3")),
                 ("userdata/" + Serial + "/Paper Replay/drafts/x", new byte[] { 1 }),
                 ("userdata/notapen/Paper Replay/1/x", new byte[] { 1 }));
@@ -203,13 +227,13 @@ namespace Quabenor.DesktopSDK.Tests.PenData
         }
 
         // A grid file: its header and cell times, most significant byte first as GridInfo reads them.
-        static byte[] Grid(ushort magic)
+        static byte[] Grid(ushort magic, short cellHeight = 100)
         {
             var b = new List<byte>();
             void Put(long v, int n) { for (int i = n - 1; i >= 0; i--) b.Add((byte)(v >> (8 * i))); }
             Put(magic, 2); Put(1, 1); Put(0, 1);
             Put((long)new PageAddress("1.2.3.4.1").pageAddress, 8);
-            Put(300, 4); Put(200, 4); Put(100, 2); Put(100, 2);   // page width, height; cell width, height
+            Put(300, 4); Put(200, 4); Put(100, 2); Put(cellHeight, 2);   // page width, height; cell width, height
             Put(1234567890123L, 8); Put(10, 2);
             Put(GridInfo.UNWRITTEN_GRID, 4);
             for (int i = 1; i < 6; i++) Put(i * 1000, 4);

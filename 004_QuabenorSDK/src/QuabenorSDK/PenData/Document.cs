@@ -42,8 +42,11 @@ namespace Quabenor.DesktopSDK.PenData
         {
             doc = new LSDocument(path, DocMountType.DocMountZip);
             pages = new List<Page>();
-            for (int i = 0; i < doc.GetNumberOfPageTemplates(); i++) {
-                pages.Add(new Page(doc.GetReferenceToPageTemplate(i)));
+            // page numbers need not start at 0 nor follow each other: a number with no template holds null
+            for (int i = 0, left = doc.GetNumberOfPageTemplates(); left > 0; i++) {
+                PageTemplate pt = doc.GetReferenceToPageTemplate(i);
+                pages.Add(pt.ptr == IntPtr.Zero ? null : new Page(pt));
+                if (pages[i] != null) left--;
             }
         }
 

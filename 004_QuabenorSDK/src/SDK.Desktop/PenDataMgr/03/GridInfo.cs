@@ -178,7 +178,7 @@ namespace Quabenor.DesktopSDK.PenData
             pageHeight = file.ReadInt32();
             cellWidth = file.ReadInt16();
             cellHeight = file.ReadInt16();
-            if (pageWidth < 0 || pageHeight < 0 || cellWidth < 0 || cellWidth < 0)
+            if (pageWidth < 0 || pageHeight < 0 || cellWidth < 0 || cellHeight < 0)
             {
                 file.Close();
                 throw new Exception(string.Format("Invalid dimension specified: (W={0:d} H={1:d}, CW={2:d} CH={3:d} )", pageWidth, pageHeight, cellWidth, cellHeight));
