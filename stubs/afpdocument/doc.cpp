@@ -14,6 +14,8 @@
 extern "C" int paSubtract(uint64_t stop, uint64_t start);
 extern "C" uint64_t paAdd(uint64_t pa, int offset);
 
+static const int OverlappingPages = -1104;  // LSDocument.cs
+
 // ---- the files of a document ----
 
 static bool read_disk(const std::string& path, std::string& data)
@@ -266,7 +268,8 @@ static bool load_description(Doc* d)
         if (b == std::string::npos) b = text.size();
         auto f = split_tabs(text.substr(a, b - a));
         a = b + 1;
-        if (f[0] == "locked" && f.size() > 1) d->locked = atoi(f[1].c_str());
+        if (f[0] == "version" && f.size() > 1) d->version = f[1];
+        else if (f[0] == "locked" && f.size() > 1) d->locked = atoi(f[1].c_str());
         else if (f[0] == "reserved" && f.size() > 1) d->reserved = atoi(f[1].c_str());
         else if (f[0] == "pattern" && f.size() > 1) d->patternFile = f[1];
         else if (f[0] == "range" && f.size() > 2) d->ranges.push_back({strtoull(f[1].c_str(), 0, 10), strtoull(f[2].c_str(), 0, 10)});
@@ -478,7 +481,7 @@ int docAddPARange2(void* h, uint64_t start, uint64_t stop)
     if (d->afd.fc.st->readOnly) return LS_ILLEGAL_MODE;
     if (paSubtract(stop, start) < 0 || (stop ^ start) >> 52) return LS_ILLEGAL_ARGUMENT;
     for (auto& r : d->ranges)
-        if (!((stop ^ r.first) >> 52) && paSubtract(r.second, start) >= 0 && paSubtract(stop, r.first) >= 0) return LS_ALREADY_EXIST;
+        if (!((stop ^ r.first) >> 52) && paSubtract(r.second, start) >= 0 && paSubtract(stop, r.first) >= 0) return OverlappingPages;
     d->ranges.push_back({start, stop});
     return LS_OK;
 }
@@ -562,7 +565,7 @@ uint64_t docCalculateGUID(void* h)
     return g;
 }
 
-int docGetModuleVersion(void* h, char* buf, int size) { return afp_as<Doc>(h) && afp_copy(buf, size, AFP_VERSION); }
+int docGetModuleVersion(void* h, char* buf, int size) { return afp_as<Doc>(h) && afp_copy(buf, size, "2.5.0.0_20"); }
 int docGetMountType(void* h) { Doc* d = afp_as<Doc>(h); return d ? d->afd.fc.st->mount : LS_NOT_OPEN; }
 
 // ---- AFD and file context ----

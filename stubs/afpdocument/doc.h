@@ -2,6 +2,7 @@
 #pragma once
 #include "afp.h"
 #include <map>
+#include <memory>
 
 #define AFP_VERSION "2.5"
 
@@ -14,6 +15,7 @@ struct Store {
     bool readOnly = false, dirty = false;
     std::map<std::string, std::string> files;  // zip only
     std::vector<Memory*> writers;               // output streams not closed yet
+    std::vector<std::unique_ptr<AfpObject>> kept;  // files that folder iterators handed out (doc_file.cpp)
     static Store* open(const std::string& path, int mount, bool create, bool readOnly, int* err);
     bool commit();  // writes a changed zip back
     bool read(const std::string& name, std::string& data);
@@ -57,7 +59,7 @@ struct Doc : AfpObject {
     std::vector<std::pair<uint64_t, uint64_t>> ranges;
     int reserved = 0;
     bool locked = false;
-    std::string patternFile;
+    std::string patternFile, version;  // version: as document.txt was read
     DocInfo* info = nullptr;
     ~Doc();
 };

@@ -45,7 +45,6 @@ struct File : AfpObject {
     Store* st;
     std::string name;  // inside st
     bool ro;
-    std::list<File> found;  // what an iterator over this folder handed out
     File(Store* s, const std::string& n, bool readOnly = false) : st(s), name(n), ro(readOnly) {
         while (name.size() > 1 && name.back() == '/') name.pop_back();
     }
@@ -53,7 +52,7 @@ struct File : AfpObject {
     std::string base() { return name.substr(name.rfind('/') + 1); }
 };
 
-struct FileIter : AfpObject { File* dir; std::vector<std::string> names; size_t next = 0; };
+struct FileIter : AfpObject { File dir; std::vector<std::string> names; size_t next = 0; FileIter(File* f) : dir(f->st, f->name, f->ro) {} };
 
 static File* new_file(void* owner, const std::string& folder, const char* path)
 {
@@ -270,8 +269,7 @@ void* fileCreateFileIterator(void* h)
 {
     File* f = afp_as<File>(h);
     if (!f || !f->st->isDir(f->name)) return nullptr;
-    FileIter* it = new FileIter;
-    it->dir = f;
+    FileIter* it = new FileIter(f);
     it->names = f->st->children(f->name);
     return it;
 }
@@ -286,8 +284,9 @@ void* fileIteratorGetNext(void* h)
 {
     FileIter* it = afp_as<FileIter>(h);
     if (!it || it->next >= it->names.size()) return nullptr;
-    it->dir->found.emplace_back(it->dir->st, join_path(it->dir->name, it->names[it->next++]), it->dir->ro);
-    return &it->dir->found.back();
+    File* f = new File(it->dir.st, join_path(it->dir.name, it->names[it->next++]), it->dir.ro);
+    it->dir.st->kept.emplace_back(f);  // C# does not own it: it lives as long as its store
+    return f;
 }
 
 int fileIteratorEnd(void* h) { FileIter* it = afp_as<FileIter>(h); return !it || it->next >= it->names.size(); }

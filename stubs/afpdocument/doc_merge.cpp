@@ -11,6 +11,7 @@ extern "C" void paSerializePA(char* out, uint64_t pa);
 extern "C" int docSaveAndClose(void** h);
 
 static const std::string DATA = "data/";
+static const int AlreadyCurrentVersion = -1102;  // LSDocument.cs
 
 // The pen and page address parts of a pen data file name; false for any other file.
 static bool pen_data(const std::string& name, std::string& pen, std::string& pa)
@@ -38,6 +39,7 @@ static int copy_layout(Doc* from, Doc* to)
 {
     Store *s = from->afd.fc.st, *t = to->afd.fc.st;
     std::string data;
+    if (from == to) return LS_OK;  // a document merged into itself keeps its layout
     for (auto& p : to->pages) delete p.second;
     to->pages.clear();
     for (auto& p : from->pages) {
@@ -135,6 +137,7 @@ int docConvertToCurrentVersion(const char* source, int mount, const char* target
     if (!target) return LS_ILLEGAL_ARGUMENT;
     Doc* s = open_doc(source, mount, false, 0, &e);
     if (!s) return e;
+    if (s->version == AFP_VERSION) { delete s; return AlreadyCurrentVersion; }
     Doc* t = open_doc(target, mount, true, 1, &e);
     int r = t ? copy_layout(s, t) : e;
     if (r == LS_OK) r = copy_pen_data(s, t, 0, 0);

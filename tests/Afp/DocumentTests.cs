@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Quabenor.DesktopSDK.AFP;
 using Xunit;
@@ -51,6 +52,7 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.Equal(0, doc.AddPageTemplate(3, 100, 100, false, true));
             Assert.True(doc.DeletePageTemplate(3, false));
             Assert.True(doc.AddPARange(PA("1.2.3.4.1"), PA("1.2.3.4.6")));
+            Assert.Equal(LSDocument.OverlappingPages, doc.AddPARange2(PA("1.2.3.4.5"), PA("1.2.3.4.9")));
             Assert.True(doc.SetPatternFilename("pattern.bin"));
             Write(doc.GetReferenceToAFD().GetFileContext(), "userdata/notes.txt", "hello");
             doc.Lock();
@@ -75,6 +77,8 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.True(doc.GetPatternFilename(out string pattern));
             Assert.Equal("pattern.bin", pattern);
             Assert.Equal("hello", Read(new InputStream(doc.GetReferenceToAFD().GetFileContext(), "userdata/notes.txt")));
+            Assert.True(doc.GetModuleVersion(out string version));
+            Assert.Equal(LSDocument.UmentModuleVersion, version);
             ulong guid = doc.CalculateGUID();
             Assert.True(doc.Close());
             Assert.Equal(guid, new LSDocument(path, mount).CalculateGUID());
@@ -97,8 +101,8 @@ namespace Quabenor.DesktopSDK.Tests.Afp
         [Fact]
         public void MergeSplitAndConvertWorkOnThePenData()
         {
-            string pen1 = "data/00000000000000a1/1.0.0.0.1/s", pen2 = "data/00000000000000b2/1.0.0.0.2/s";
-            var a = LSDocument.CreateNewDoc(Temp("a.afd"), DocMountType.DocMountDir);
+            string pen1 = "data/00000000000000a1/1.0.0.0.1/s", pen2 = "data/00000000000000b2/1.0.0.0.2/s", path = Temp("a.afd");
+            var a = LSDocument.CreateNewDoc(path, DocMountType.DocMountDir);
             a.AddPageTemplate(1, 10, 20, true, false);
             Write(a.GetReferenceToAFD().GetFileContext(), pen1, "one");
             var b = LSDocument.CreateNewDoc(Temp("b.afd"), DocMountType.DocMountZip);
@@ -122,9 +126,17 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.Equal(2, created);
             Assert.Equal("two", Read(new InputStream(new AFFileContext(split + "-1.0.0.0.2", DocMountType.DocMountZip, DocOpenMode.DocOpenRead), pen2)));
 
-            string converted = Temp("c.afd");
-            Assert.Equal(0, LSDocument.ConvertToCurrentVersion(streamed, DocMountType.DocMountZip, converted));
-            Assert.Equal(1, new LSDocument(converted, DocMountType.DocMountZip).GetNumberOfPageTemplates());
+            Assert.True(a.Merge(b, a, 0, 0));   // into a source: a keeps its layout
+            var self = new LSDocument(path, DocMountType.DocMountDir, DocOpenMode.DocOpenRead);
+            Assert.Equal(1, self.GetNumberOfPageTemplates());
+            Assert.Equal("two", Read(new InputStream(self.GetReferenceToAFD().GetFileContext(), pen2)));
+
+            Assert.Equal(LSDocument.AlreadyCurrentVersion, LSDocument.ConvertToCurrentVersion(streamed, DocMountType.DocMountZip, Temp("c.afd")));
+            string description = Path.Combine(path, "document.txt"), converted = Temp("c.afd");
+            File.WriteAllLines(description, File.ReadAllLines(description).Where(l => !l.StartsWith("version")));   // an older document
+            Assert.Equal(0, LSDocument.ConvertToCurrentVersion(path, DocMountType.DocMountDir, converted));
+            Assert.Equal(1, new LSDocument(converted, DocMountType.DocMountDir).GetNumberOfPageTemplates());
+            Assert.Equal(LSDocument.AlreadyCurrentVersion, LSDocument.ConvertToCurrentVersion(converted, DocMountType.DocMountDir, Temp("d.afd")));
         }
 
         [Fact]

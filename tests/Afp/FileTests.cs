@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Quabenor.DesktopSDK.AFP;
 using Xunit;
@@ -43,6 +45,32 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.False(new LSFile(fc, "userdata/a/two.txt").Exists());
             fc.CloseContext();
             Assert.Equal("from disk", Read(new InputStream(new AFFileContext(path, mount, DocOpenMode.DocOpenRead), "copy.txt")));
+        }
+
+        [Theory]
+        [InlineData(DocMountType.DocMountDir)]
+        [InlineData(DocMountType.DocMountZip)]
+        public void ListedFilesOutliveTheFolderThatListedThem(DocMountType mount)
+        {
+            var fc = new AFFileContext(Temp("list.afd"), mount);
+            Write(fc, "d/one.txt", "1");
+            Write(fc, "d/two.txt", "2");
+            var kept = new List<LSFile>();
+            FileIterator it = ListBothWays(fc, kept);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            kept.Add(it.GetNext());
+            Assert.Equal(new[] { "d/one.txt", "d/two.txt", "d/one.txt" }, kept.Select(f => f.GetPath()));
+            fc.CloseContext();
+        }
+
+        // Lists folder d through the LSFile enumerator into kept, and starts an iterator over d; once this
+        // returns, nothing holds either folder LSFile.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static FileIterator ListBothWays(AFFileContext fc, List<LSFile> kept)
+        {
+            foreach (LSFile f in new LSFile(fc, "d")) kept.Add(f);
+            return new FileIterator(new LSFile(fc, "d"));
         }
 
         [Fact]
