@@ -202,7 +202,7 @@ namespace Quabenor.DesktopSDK.Tests.PenComm
             ServiceHandle service = PenConnection.Open(pen);
             Assert.Equal((int)PenAPI.PenResponseCode.LS_SERVICE_UNKNOWN_CMD, Code(Assert.Throws<Win32Exception>(() => PenUtil.PenCommand(pen, service, "selfDestruct", null))));
             Assert.Equal((int)PenAPI.PenResponseCode.LS_PEN_SERVICE_INVALID, Code(Assert.Throws<Win32Exception>(() => PenUtil.PenFlushFS(pen, ServiceHandle.Zero()))));
-            Assert.Throws<FormatException>(() => new SmartpenHardware(pen).SoftwareVersion());
+            Assert.Equal(new Version(0, 0, 0), new SmartpenHardware(pen).SoftwareVersion());
         }
     }
 }

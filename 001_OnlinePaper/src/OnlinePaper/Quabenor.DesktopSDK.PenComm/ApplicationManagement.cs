@@ -154,9 +154,15 @@ namespace Quabenor.DesktopSDK.PenComm
                 List<RegAppInfoItem> regAppList = new List<RegAppInfoItem>();
 
                 GCHandle handle = GCHandle.Alloc(regAppList);
-
-                SmartpenExceptions.HandleResponse(PenAPI.pcListRegisteredApps(RegAppCallback,
+                try
+                {
+                    SmartpenExceptions.HandleResponse(PenAPI.pcListRegisteredApps(RegAppCallback,
                                                                     GCHandle.ToIntPtr(handle)));
+                }
+                finally
+                {
+                    handle.Free();
+                }
 
                 return regAppList;
             }
@@ -266,11 +272,17 @@ namespace Quabenor.DesktopSDK.PenComm
                 List<RegPackageInfoItem> regPackageList = new List<RegPackageInfoItem>();
 
                 GCHandle handle = GCHandle.Alloc(regPackageList);
-
-                SmartpenExceptions.HandleResponse(PenAPI.pcListRegisteredPenlets(appHandle,
+                try
+                {
+                    SmartpenExceptions.HandleResponse(PenAPI.pcListRegisteredPenlets(appHandle,
                                                                    penId,
                                                                    RegPackageCallback,
                                                                    GCHandle.ToIntPtr(handle)));
+                }
+                finally
+                {
+                    handle.Free();
+                }
 
                 return regPackageList;
             }

@@ -305,8 +305,10 @@ namespace Quabenor.DesktopSDK.PenComm
                 minor = int.Parse(minor_str);
                 trivial = int.Parse(trivial_str);
             }
-            finally
+            catch (Exception)
             {
+                // No version or an unknown format: the zero defaults stand
+                major = minor = trivial = 0;
             }
 
             // Store/return new object
@@ -375,7 +377,7 @@ namespace Quabenor.DesktopSDK.PenComm
         /// </summary>
         public bool Equals(SmartpenHardware obj)
         {
-            return obj.PenID.Equals(this.PenID);
+            return obj != null && obj.PenID.Equals(this.PenID);
         }
 
     }
