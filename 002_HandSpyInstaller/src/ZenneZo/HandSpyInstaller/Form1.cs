@@ -41,7 +41,9 @@ namespace HandSpyInstaller
         // Called when a pen has been detached.
         static private void PenDetachEvent(Smartpen pen)
         {
-            // No need to do anything about it.
+            // Forget it if it was the current pen, nothing to report.
+            if (currentPen != null && currentPen.PenHandle == pen.PenHandle)
+                currentPen = null;
             return;
         }
         
@@ -71,13 +73,22 @@ namespace HandSpyInstaller
             {               
                 if (File.Exists(afdName) && File.Exists(penletName))
                 {
-                    if (currentPen.Packages.Install(penletName,null, null, ServiceHandle.Zero(), "", ""))
-                    {                        
-                        currentPen.Packages.Install(afdName,null, null, ServiceHandle.Zero(), "", "");
-                        progressBar1.PerformStep();
-                        MessageBox.Show("Connect new pen or press Exit button.");
-                        return;
-                    }                
+                    try
+                    {
+                        if (currentPen.Packages.Install(penletName,null, null, ServiceHandle.Zero(), "", "")
+                            && currentPen.Packages.Install(afdName,null, null, ServiceHandle.Zero(), "", ""))
+                        {
+                            progressBar1.PerformStep();
+                            MessageBox.Show("Connect new pen or press Exit button.");
+                            return;
+                        }
+                    }
+                    catch (SmartpenExceptions.SdkAPIException)
+                    {
+                        // a failed install is reported below
+                    }
+                    MessageBox.Show("Installation failed.");
+                    progressBar1.Value = 0;
                 }
                 else
                 {
