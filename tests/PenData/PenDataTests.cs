@@ -48,6 +48,7 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             string[] lines = Encoding.UTF8.GetString(text.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             Assert.All(lines, l => Assert.True(l.Length <= 70));
             Assert.Equal(3, lines.Count(l => l.StartsWith("Penlet-Description: ") || l.StartsWith(" ")));
+            Assert.Equal("Notes", new Manifest(new MemoryStream(Encoding.ASCII.GetBytes("Penlet-Group:\nPenlet-Name: Notes\n"))).PenletName);   // an empty value
         }
 
         [Fact]
@@ -226,11 +227,11 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             return path;
         }
 
-        // A grid file: its header and cell times, most significant byte first as GridInfo reads them.
+        // A grid file: its header and cell times, least significant byte first as GridInfo reads them.
         static byte[] Grid(ushort magic, short cellHeight = 100)
         {
             var b = new List<byte>();
-            void Put(long v, int n) { for (int i = n - 1; i >= 0; i--) b.Add((byte)(v >> (8 * i))); }
+            void Put(long v, int n) { for (int i = 0; i < n; i++) b.Add((byte)(v >> (8 * i))); }
             Put(magic, 2); Put(1, 1); Put(0, 1);
             Put((long)new PageAddress("1.2.3.4.1").pageAddress, 8);
             Put(300, 4); Put(200, 4); Put(100, 2); Put(cellHeight, 2);   // page width, height; cell width, height
@@ -241,7 +242,7 @@ namespace Quabenor.DesktopSDK.Tests.PenData
         }
 
         // An AFD with two pattern pages of 4000 x 3000 au: page 0 has a red image and two strokes of one
-        // pen, page 1 a stroke of each of two pens.
+        // pen, page 1 a stroke of each of two pens and an empty one.
         string Afd()
         {
             string png = Path.Combine(dir, "logo.png"), path = Path.Combine(dir, "book" + Guid.NewGuid().ToString("N") + ".afd");
@@ -261,7 +262,9 @@ namespace Quabenor.DesktopSDK.Tests.PenData
             ulong pa0 = doc.GetPAFromPageAndCopy(0, 0), pa1 = doc.GetPAFromPageAndCopy(1, 0);
             doc.SaveStrokes(pa0, Strokes(500, 1500, 3500, 1500, 500, 2500, 1500, 2000), new PenId(Serial));
             doc.SaveStrokes(pa1, Strokes(500, 500, 1000, 1000), new PenId(Serial));
-            doc.SaveStrokes(pa1, Strokes(2000, 500, 2000, 1000), new PenId(Serial2));
+            StrokeCollection two = Strokes(2000, 500, 2000, 1000);
+            two.GetSuper().AddShape(new Stroke(0, 0), 9000);   // an empty stroke draws nothing
+            doc.SaveStrokes(pa1, two, new PenId(Serial2));
             doc.SaveAndClose();
             return path;
         }

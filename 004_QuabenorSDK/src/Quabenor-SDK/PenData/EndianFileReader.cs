@@ -26,7 +26,7 @@ namespace Quabenor.DesktopSDK.PenData
         
         public override short ReadInt16()
         {
-            if (EndianMode == EndianMode.BigEndian) {
+            if (EndianMode == EndianMode.LittleEndian) {
             	return base.ReadInt16();
             }
             
@@ -40,7 +40,7 @@ namespace Quabenor.DesktopSDK.PenData
         // Overridden method to read in a big endian number
         public override ushort ReadUInt16()
         {
-            if (EndianMode == EndianMode.BigEndian) {
+            if (EndianMode == EndianMode.LittleEndian) {
             	return base.ReadUInt16();
             }
             
@@ -53,7 +53,7 @@ namespace Quabenor.DesktopSDK.PenData
         // Overridden method to read in a big endian number
         public override Int32 ReadInt32()
         {
-            if (EndianMode == EndianMode.BigEndian) {
+            if (EndianMode == EndianMode.LittleEndian) {
             	return base.ReadInt32();
             }
 
@@ -70,7 +70,7 @@ namespace Quabenor.DesktopSDK.PenData
         // Overridden method to read in a big endian number
         public override Int64 ReadInt64()
         {
-            if (EndianMode == EndianMode.BigEndian) {
+            if (EndianMode == EndianMode.LittleEndian) {
             	return base.ReadInt64();
             }
             
@@ -91,7 +91,7 @@ namespace Quabenor.DesktopSDK.PenData
         // Overridden method to read in a big endian number
         public override UInt64 ReadUInt64()
         {
-            if (EndianMode == EndianMode.BigEndian) {
+            if (EndianMode == EndianMode.LittleEndian) {
             	return base.ReadUInt64();
             }
             

@@ -181,8 +181,11 @@ namespace Quabenor.DesktopSDK.PenData
             LSFile file = new LSFile(afFileContext, ManifestPath);
             OutputStream fos = new OutputStream(file);
             ContainerStream s = new ContainerStream(fos);
-            mainfest.Write(s);
-            s.Close();
+            try {
+                mainfest.Write(s);
+            } finally {
+                s.Close();
+            }
         }
         
         /// <summary>

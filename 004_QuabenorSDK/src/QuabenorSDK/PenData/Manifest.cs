@@ -35,8 +35,11 @@ namespace Quabenor.DesktopSDK.PenData
         public Manifest(String filepath)
         {
             StreamReader sr = new StreamReader(filepath);
-            this.Read(sr);
-            sr.Close();
+            try {
+                this.Read(sr);
+            } finally {
+                sr.Close();
+            }
         }
 
         /// <summary>
@@ -46,8 +49,11 @@ namespace Quabenor.DesktopSDK.PenData
 		/// <exception cref="Exception">If any IO errors occur.</exception>
         public Manifest(Stream stream)
         {
-            this.Read(new StreamReader(stream));
-            stream.Close();
+            try {
+                this.Read(new StreamReader(stream));
+            } finally {
+                stream.Close();
+            }
         }
 
         /// <summary>
@@ -92,7 +98,8 @@ namespace Quabenor.DesktopSDK.PenData
 
             if (position < 1) return false;
 
-            this.values.Add(kvp.Substring(0, position), kvp.Substring(position + 2));
+            String value = kvp.Substring(position + 1);
+            this.values[kvp.Substring(0, position)] = value.StartsWith(" ") ? value.Substring(1) : value;
             return true;
         }
 

@@ -26,6 +26,7 @@ namespace Quabenor.DesktopSDK.PenData
                 MemoryStream m = new MemoryStream();
                 s.CopyTo(m);
                 s.Close();
+                m.Position = 0;
                 image = System.Drawing.Image.FromStream(m);
                 images[storedImageName] = image;
             }

@@ -19,16 +19,18 @@ namespace Quabenor.DesktopSDK.PenData
 
         public ApplicationMapping(LSDocument doc)
         {
+            InputStream strm = null;
             try
             {
                 LSFile file = new LSFile(doc, path);
-                InputStream strm = new InputStream(file);
+                strm = new InputStream(file);
 
                 appmap = new PropertyCollection(strm);
                 strm.Close();
             }
             catch (Exception)
             {
+                if (strm != null) strm.Close();
                 appmap = new PropertyCollection();
             }
         }

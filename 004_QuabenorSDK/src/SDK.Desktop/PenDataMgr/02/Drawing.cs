@@ -225,10 +225,12 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
             int newheight = (int)(pages[pageNumber].PageHeight * scale + 0.5);
 
             Image newImage = new Bitmap(newwidth, newheight);
-            Graphics g = Graphics.FromImage(newImage);
-            g.ScaleTransform((float)scale, (float)scale);
+            using (Graphics g = Graphics.FromImage(newImage))
+            {
+                g.ScaleTransform((float)scale, (float)scale);
 
-            this.Render(g);
+                this.Render(g);
+            }
             return newImage;
         }
 
@@ -507,13 +509,14 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
                         break;
                 }
             
+                path.Dispose();
                 return ret;
             }
             catch(Exception)
             {
 
             }
-	        return null;	
+	        return new GraphicsPath();	// a stroke that cannot be drawn draws nothing
 	    }
 
         #endregion
