@@ -50,6 +50,7 @@ namespace Quabenor.DesktopSDK.AFP {
         {
             if(ownsdata && ptr!=System.IntPtr.Zero) {
                 ownsdata = false;
+                new Shape(shpGetSuperForPolygon(ptr), true).Dispose();
             }
         }
 

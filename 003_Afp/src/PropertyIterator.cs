@@ -78,6 +78,7 @@ namespace Quabenor.DesktopSDK.AFP {
         {
             if(ownsdata && ptr!=System.IntPtr.Zero) {
                 ownsdata = false;
+                pcPropertyIteratorDestroy(ref ptr);
             }
         }
 

@@ -76,6 +76,7 @@ namespace Quabenor.DesktopSDK.AFP {
         {
             if(ownsdata && ptr!=System.IntPtr.Zero) {
                 ownsdata = false;
+                new Shape(shpGetSuperForStroke(ptr), true).Dispose();
             }
         }
 

@@ -149,8 +149,7 @@ int afp_stream_write(void* out, const char* buf, int size)
     OutStream* s = afp_as<OutStream>(out);
     if (!s) return LS_NOT_OPEN;
     if (size < 0) return LS_ILLEGAL_ARGUMENT;
-    std::string copy(buf, size);  // a callback receives it as a C string
-    return s->write(copy.c_str(), size, s->ctx) == size ? LS_OK : LS_IO_ERROR;
+    return s->write(buf, size, s->ctx) == size ? LS_OK : LS_IO_ERROR;
 }
 
 extern "C" {

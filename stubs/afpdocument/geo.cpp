@@ -28,7 +28,7 @@
 #include <strings.h>
 
 extern "C" void paSerializePA(char* out, uint64_t pa);
-extern "C" int paDeserializePA(const char* in, uint64_t* pa);
+extern "C" bool paDeserializePA(const char* in, uint64_t* pa);
 
 enum { SH_POINT, SH_LINE, SH_RECT, SH_ELLIPSE, SH_POLYGON, SH_POLYLINE, SH_STROKE, SH_KINDS };
 enum { INT_EXTERNAL, INT_INTERNAL1, INT_INTERNAL2, INT_CLIP, INT_UNKNOWN };
@@ -816,7 +816,7 @@ int afdStoreTransaction(void* afd, const char* buf, int len, const char* type, u
     if (!buf || len < 0 || !type) return 0;
     Trans t;
     t.pen = pen; t.page = pa; t.lo = lo; t.hi = hi; t.type = type;
-    return concrete(&t) && afp_file_write(afd, trans_path(&t), std::string(buf, std::min((size_t)len, strlen(buf)))) == LS_OK;
+    return concrete(&t) && afp_file_write(afd, trans_path(&t), std::string(buf, len)) == LS_OK;
 }
 int docSaveStrokes(void* ad, uint64_t pa, void* sc, uint64_t pen) { return save_page_strokes(ad, pa, afp_as<Coll>(sc), pen); }
 void* docLoadStrokes(void* ad, uint64_t pa, uint64_t pen)

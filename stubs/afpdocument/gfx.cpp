@@ -301,7 +301,7 @@ int gfxeSetScale(void* h, const char* unit)
 int gfxeGetScaleToAu(void* h) { ELEM(h, -1); return e->s[SCALES].empty() ? -1 : to_au(1, e->s[SCALES].c_str()); }
 
 int gfxeGetDataSize(void* h) { ELEM(h, -1); return (int)e->s[DATA].size(); }
-int gfxeGetData(void* h, char* buf) { ELEM(h, 0); return afp_copy(buf, 256, e->s[DATA]); }  // C# gives 256 chars
+int gfxeGetData(void* h, char* buf) { ELEM(h, 0); return afp_copy(buf, (int)e->s[DATA].size() + 1, e->s[DATA]); }  // C# gives gfxeGetDataSize + 1 chars
 int gfxeSetData(void* h, const char* data, int len)
 {
     ELEM(h, 0);

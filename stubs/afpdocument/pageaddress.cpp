@@ -14,7 +14,7 @@ static const int pos[5] = {52, 40, 24, 12, 0};
 extern "C" {
 
 // The permission is carried in the series: permission p is granted when bit p of the series is set.
-int paCheckPermission(uint64_t pa, int permission)
+bool paCheckPermission(uint64_t pa, int permission)
 {
     if (permission < 0 || permission >= 12) return 0;
     return (int)((pa >> (pos[0] + permission)) & 1);
@@ -40,7 +40,7 @@ void paSerializePA(char* out, uint64_t pa)
     sprintf(out, "%llu.%llu.%llu.%llu.%llu", f[0], f[1], f[2], f[3], f[4]);
 }
 
-int paDeserializePA(const char* in, uint64_t* pa)
+bool paDeserializePA(const char* in, uint64_t* pa)
 {
     unsigned long long f[5];
     int n = 0;

@@ -147,11 +147,17 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             var info = new DocumentInfo();
             Assert.True(info.SetTitle("Core"));
             Assert.Equal(0, afd.SaveInfo(info));
+            byte[] image = { 1, 0, 200, 3 };
+            ulong pa = new PageAddress("1.2.3.4.1"), pen = new PenId("AJX-AAB-KCD-42");
+            Assert.True(afd.StoreTransaction(image, image.Length, "img", pa, pen, 1, 2));
             afd.Close();
 
             afd = new AFDCoreDoc(path, DocMountType.DocMountZip, DocOpenMode.DocOpenRead);
             Assert.True(new DocumentInfo(afd).GetTitle(out string title));
             Assert.Equal("Core", title);
+            Assert.True(Transaction.GetPathToTransaction(pen, pa, 1, 2, "img", out string stored));
+            var back = new byte[8];
+            Assert.Equal(image, back.Take(new InputStream(afd.GetFileContext(), stored).Read(back, back.Length)));   // binary data kept whole
             Assert.Equal(DocOpenMode.DocOpenRead, afd.GetFileContext().GetOpenMode());
             Assert.Equal(LScommon.IllegalMode, afd.SaveInfo(info));
             Assert.Throws<AFPException>(() => new OutputStream(afd.GetFileContext(), "x"));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text;
 using Quabenor.DesktopSDK.AFP;
 using Xunit;
@@ -84,15 +85,21 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.Equal(0, LSFile.FileCreateVerbose(path, DocOpenMode.DocOpenRead, readOnly));
             Assert.Equal(LScommon.IllegalMode, readOnly.Remove());
 
-            var written = new StringBuilder();
+            var written = new MemoryStream();
             bool closed = false;
-            var cb = new OutputStream((buf, size, h) => { written.Append(buf, 0, size); return size; }, IntPtr.Zero, (ref IntPtr p) => closed = true);
+            var cb = new OutputStream((buf, size, h) => { var b = new byte[size]; Marshal.Copy(buf, b, 0, size); written.Write(b, 0, size); return size; }, IntPtr.Zero, (ref IntPtr p) => closed = true);
             var info = new DocumentInfo();
             info.SetTitle("Called back");
             Assert.Equal(0, info.Save(cb));
+            byte[] binary = { 7, 0, 200 };
+            Assert.Equal(0, cb.Write(binary, binary.Length));
             cb.Close();
             Assert.True(closed);
-            Assert.Contains("title\tCalled back", written.ToString());
+            Assert.Contains("title\tCalled back", Encoding.ASCII.GetString(written.ToArray()));
+            Assert.Equal(binary, written.ToArray().Skip((int)written.Length - 3));
+            var back = new byte[8];
+            int n = new InputStream((buf, size, h) => { Marshal.Copy(binary, 0, buf, binary.Length); return binary.Length; }, IntPtr.Zero, null).Read(back, back.Length);
+            Assert.Equal(binary, back.Take(n));
             Assert.Throws<AFPException>(() => new InputStream(Temp("missing.txt")));
         }
 

@@ -51,6 +51,10 @@ namespace Quabenor.DesktopSDK.Tests.Afp
             Assert.Equal((GfxElement.BoxFill, 0.25f, 0.4f), (byId[5].GetFill(), byId[4].GetRed(), byId[3].GetK()));
             Assert.True(byId[2].GetData(out string data) & byId[1].GetSourceAFD(out string afd));
             Assert.Equal(("0042", "other.afd", GfxElement.Pidget), (data, afd, byId[1].GetTheType()));
+            byte[] big = Encoding.ASCII.GetBytes(new string('7', 300));
+            GfxElement dot = new GfxDotcode(1, 1, 50, 50, 3, 2, 0, "ascii", out big[0], big.Length);
+            Assert.True(dot.GetData(out string all));
+            Assert.Equal(300, all.Length);
             List<string> described = Describe(gc);
 
             string file = Temp("gfx.txt");

@@ -254,6 +254,7 @@ namespace Quabenor.DesktopSDK.AFP {
         {
             if(ownsdata && ptr != IntPtr.Zero) {
                 this.ownsdata = false;
+                StringListIterator.strListIterDestroy(ref ptr);
             }
         }
         ~StringListIterator()
@@ -324,6 +325,7 @@ namespace Quabenor.DesktopSDK.AFP {
         {
             if(ownsdata && ptr != IntPtr.Zero) {
                 this.ownsdata = false;
+                StringList.strListDestroy(ref ptr);
             }
         }
         ~StringList()
@@ -492,6 +494,7 @@ namespace Quabenor.DesktopSDK.AFP {
         {
             if(ownsdata && ptr != IntPtr.Zero) {
                 this.ownsdata = false;
+                new GfxElement(GfxImage.gfxeGetSuperForImage(ptr), true).Dispose();
             }
         }
         ~GfxImage()
@@ -513,7 +516,7 @@ namespace Quabenor.DesktopSDK.AFP {
 
     public class Typedefs
     {
-        public const long TypeMaxU32 = -1L;
+        public const long TypeMaxU32 = 4294967295L;
         public const long TypeMaxS32 = 2147483647L;
 
         public const int True = 1;

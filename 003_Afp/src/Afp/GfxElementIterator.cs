@@ -59,6 +59,7 @@ namespace Quabenor.DesktopSDK.AFP
 			if(ownsdata && ptr != IntPtr.Zero) 
 			{
 				ownsdata = false;
+				gfxcElementIteratorDestroy(ref ptr);
 			}
 			
 		}

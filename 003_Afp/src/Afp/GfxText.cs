@@ -41,6 +41,7 @@ namespace Quabenor.DesktopSDK.AFP
 			if(ownsdata && ptr != IntPtr.Zero) 
 			{
 				ownsdata = false;
+				new GfxElement(gfxeGetSuperForText(ptr), true).Dispose();
 			}
 			
 		}

@@ -41,6 +41,7 @@ namespace Quabenor.DesktopSDK.AFP
 			if(ownsdata && ptr != IntPtr.Zero) 
 			{
 				ownsdata = false;
+				new Shape(shpGetSuperForLine(ptr), true).Dispose();
 			}
 			
 		}

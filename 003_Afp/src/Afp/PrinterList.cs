@@ -180,6 +180,7 @@ namespace Quabenor.DesktopSDK.AFP
 			if(ownsdata && ptr != IntPtr.Zero) 
 			{
 				ownsdata = false;
+				afdPrinterListDestroy(ref ptr);
 			}
 			
 		}

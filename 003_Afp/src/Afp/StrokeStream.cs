@@ -62,6 +62,7 @@ namespace Quabenor.DesktopSDK.AFP
 			if(ownsdata && ptr != IntPtr.Zero) 
 			{
 				ownsdata = false;
+				stcDestroyStream(ref ptr);
 			}
 			
 		}

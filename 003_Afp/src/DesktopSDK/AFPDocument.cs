@@ -26,6 +26,10 @@ namespace Quabenor.DesktopSDK.AFP
         public static AFDCoreDoc CreateNewAFD(string path, DocMountType doctype)
         {
             AFDCoreDoc afd = new AFDCoreDoc(afdCreateNewAFD(path, doctype), true);
+            if (afd.ptr == System.IntPtr.Zero)
+            {
+                throw new AFPException("Object Construction Failed");
+            }
             return afd;
         }
 
@@ -93,7 +97,7 @@ namespace Quabenor.DesktopSDK.AFP
         /// <param name="timestamplow">create the stroke transaction corresponding to the stream.</param>
         /// <param name="timestamphigh">create the stroke transaction corresponding to the stream</param>
         /// <returns></returns>
-        public bool StoreTransaction(string buffer, int bufferlength, string type, 
+        public bool StoreTransaction(byte[] buffer, int bufferlength, string type, 
             ulong pa, ulong penid, uint timestamplow, uint timestamphigh)
         {
             bool ret = afdStoreTransaction(ptr, buffer, bufferlength, type, pa, penid, timestamplow, timestamphigh);
@@ -133,7 +137,7 @@ namespace Quabenor.DesktopSDK.AFP
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", EntryPoint="afdSaveStrokes", ExactSpelling=false, CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern bool afdSaveStrokes(System.IntPtr iptAFD, System.IntPtr iptAC, System.IntPtr iptTransaction);
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", EntryPoint="afdStoreTransaction", ExactSpelling=false, CharSet = CharSet.Ansi, SetLastError = true)]
-        private static extern bool afdStoreTransaction(System.IntPtr iptAFD, string ipBuffer, int ilBufferLength, string ipType, ulong iullPA, ulong iullPenID, uint iulTimeStampLow, uint iulTimeStampHigh);
+        private static extern bool afdStoreTransaction(System.IntPtr iptAFD, byte[] ipBuffer, int ilBufferLength, string ipType, ulong iullPA, ulong iullPenID, uint iulTimeStampLow, uint iulTimeStampHigh);
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", EntryPoint="afdSaveInfo", ExactSpelling=false, CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern int afdSaveInfo(System.IntPtr iptAFD, System.IntPtr iptDI);
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", EntryPoint="afdGetFileContext", ExactSpelling=false, CharSet = CharSet.Ansi, SetLastError = true)]

@@ -194,6 +194,9 @@ namespace Quabenor.DesktopSDK.AFP {
 
         public static StrokeCollection LoadStrokes(InputStream stream) {
             StrokeCollection res = new StrokeCollection(stcLoadStrokes(stream.ptr), true);
+            if (res.ptr == IntPtr.Zero) {
+                throw new AFPException("Object Construction Failed");
+            }
             return res;
         }
 

@@ -415,7 +415,7 @@ namespace Quabenor.DesktopSDK.AFP
         }
         public bool GetData(out string data)
         {
-            StringBuilder data_sb = new StringBuilder(256);
+            StringBuilder data_sb = new StringBuilder(gfxeGetDataSize(this.ptr) + 1);
             bool res = gfxeGetData(this.ptr, data_sb);
             data=data_sb.ToString();
             return res;

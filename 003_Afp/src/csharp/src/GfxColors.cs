@@ -62,6 +62,7 @@ namespace Quabenor.DesktopSDK.AFP
    if( ownsdata && ptr != IntPtr.Zero )
    {
     ownsdata = false;
+    new GfxElement(gfxeGetSuperForRGBColor(ptr), true).Dispose();
    }
   }
 
@@ -130,6 +131,7 @@ namespace Quabenor.DesktopSDK.AFP
    if( ownsdata && ptr != IntPtr.Zero )
    {
     ownsdata = false;
+    new GfxElement(gfxeGetSuperForCMYKColor(ptr), true).Dispose();
    }
   }
 

@@ -108,6 +108,7 @@ namespace Quabenor.DesktopSDK.AFP
    if( ownsdata && ptr != IntPtr.Zero )
    {
     ownsdata = false;
+    new Shape(shpGetSuperForRectangle(ptr), true).Dispose();
    }
   }
 

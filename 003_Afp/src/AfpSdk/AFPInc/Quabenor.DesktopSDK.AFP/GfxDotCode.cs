@@ -50,6 +50,7 @@ namespace Quabenor.DesktopSDK.AFP {
         private void Dispose(bool disposing) {
             if (ownsdata && (ptr != IntPtr.Zero)) {
                 this.ownsdata = false;
+                new GfxElement(gfxeGetSuperForDotCode(ptr), true).Dispose();
             }
         }
 

@@ -45,6 +45,7 @@ namespace Quabenor.DesktopSDK.AFP {
         private void Dispose(bool disposing) {
             if (ownsdata && (ptr != IntPtr.Zero)) {
                 this.ownsdata = false;
+                new GfxElement(gfxeGetSuperForScale(ptr), true).Dispose();
             }
         }
 

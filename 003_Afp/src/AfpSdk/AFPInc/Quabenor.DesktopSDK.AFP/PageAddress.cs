@@ -71,6 +71,7 @@ namespace Quabenor.DesktopSDK.AFP {
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll",
             CharSet = CharSet.Ansi,
             SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.I1)]
         private static extern bool paCheckPermission(ulong iullPA, int ilPermission);
 
         // int paSubtract(unsigned long long iullStopPA, unsigned long long iullStartPA)
@@ -95,6 +96,7 @@ namespace Quabenor.DesktopSDK.AFP {
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll",
             CharSet = CharSet.Ansi,
             SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.I1)]
         private static extern bool paDeserializePA(String izBuffer, out ulong oullPA);
 
         /// <summary>

@@ -105,6 +105,7 @@ namespace Quabenor.DesktopSDK.AFP {
         private void Dispose(bool disposing) {
             if (ownsdata && (ptr != IntPtr.Zero)) {
                 this.ownsdata = false;
+                new Shape(shpGetSuperForPoint(ptr), true).Dispose();
             }
         }
 

@@ -30,7 +30,14 @@ namespace Quabenor.DesktopSDK.AFP
         public bool UtilCreateTransposedShape(GraphicsCollection gfxco,
             RegionCollection ac, int margin, Shape shape)
         {
+            IntPtr old = shape.ptr;
             bool success = docUtilCreateTransposedShape(ptr, gfxco.ptr, ac.ptr, margin, ref shape.ptr);
+            if (success && shape.ptr != old)
+            {
+                // the shape now holds the transposed copy: free what it held before
+                if (shape.ownsdata) shpDestroy(ref old);
+                shape.ownsdata = true;
+            }
             return success;
         }
 

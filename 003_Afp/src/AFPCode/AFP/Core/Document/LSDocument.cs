@@ -172,7 +172,12 @@ public enum DocOpenMode
 
 		public static LSDocument CreateNewDoc(string path, DocMountType doctype)
 		{
-			return new  LSDocument(docCreateNewDoc( path, doctype) , true);
+			LSDocument doc = new  LSDocument(docCreateNewDoc( path, doctype) , true);
+			if (doc.ptr == IntPtr.Zero)
+			{
+				throw new AFPException("Object Construction Failed");
+			}
+			return doc;
 		}
 
 		public LSDocument(string path, DocMountType doctype)

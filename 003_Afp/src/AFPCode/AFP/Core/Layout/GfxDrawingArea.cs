@@ -64,6 +64,7 @@ namespace Quabenor.DesktopSDK.AFP
 				ownsdata = false;
 
 				//because we have subclassed, dispose will have to be done in the super element.
+				new GfxElement(gfxeGetSuperForDrawingArea(ptr), true).Dispose();
 			}
 		}
 

@@ -10,13 +10,13 @@ namespace Quabenor.DesktopSDK.AFP
 	/// As defined in afpcore.h
 	/// </summary>
 	[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
-	unsafe public delegate int LSReadFunc(string buffer, int bufferSize, IntPtr readHandle);
+	unsafe public delegate int LSReadFunc(IntPtr buffer, int bufferSize, IntPtr readHandle);
 
 	/// <summary>
 	/// As defined in afpcore.h
 	/// </summary>
 	[System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Cdecl)]
-	unsafe public delegate int LSWriteFunc(string buffer, int dataSize, IntPtr writeHandle);
+	unsafe public delegate int LSWriteFunc(IntPtr buffer, int dataSize, IntPtr writeHandle);
 
 	/// <summary>
 	/// As defined in afpcore.h
