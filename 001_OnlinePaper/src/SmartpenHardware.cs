@@ -296,10 +296,10 @@ namespace Quabenor.DesktopSDK.PenComm
             try
             {
                 string softwareRev = SoftwareRev;
-                int verv = softwareRev.LastIndexOf("-") + 1;
-                string major_str = softwareRev.Substring(verv, 2);
-                string minor_str = softwareRev.Substring(verv + 2, 2);
-                string trivial_str = softwareRev.Substring(verv + 4, 2);
+                int versionStart = softwareRev.LastIndexOf("-") + 1;
+                string major_str = softwareRev.Substring(versionStart, 2);
+                string minor_str = softwareRev.Substring(versionStart + 2, 2);
+                string trivial_str = softwareRev.Substring(versionStart + 4, 2);
 
                 major = int.Parse(major_str);
                 minor = int.Parse(minor_str);
@@ -339,9 +339,7 @@ namespace Quabenor.DesktopSDK.PenComm
         /// </summary>
         public bool Update(PenAPI.ProgressCallback callback, object userData, ServiceHandle serviceHandle)
         {
-            bool result = false;
-            result = Interop.PenInfo.Update(this.PenHandle, serviceHandle, callback, userData);
-            return result;
+            return Interop.PenInfo.Update(this.PenHandle, serviceHandle, callback, userData);
         }
 
         /// <summary>

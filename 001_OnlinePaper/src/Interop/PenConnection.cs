@@ -17,7 +17,7 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
         {
             ServiceHandle serviceHandle;
 
-            Open(out serviceHandle, penHandle, 30000);
+            Open(out serviceHandle, penHandle, PenAPI.DEFAULT_CONNECTION_TIMEOUT);
 
             return serviceHandle;
         }
@@ -128,7 +128,7 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
         {
             try
             {
-                List<PenHandle> penHandles = new List<PenHandle>(20);
+                List<PenHandle> penHandles = new List<PenHandle>(PenAPI.MAX_PENS);
 
                 // Create temporary array and pass array to unmanaged code
                 // to return array of PenHandles
@@ -136,8 +136,8 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
                 // then add the PenHandles from this array to the generic List of
                 // PenHandles
 
-                PenHandle[] penh = new PenHandle[20];;
-                int length = PenAPI.pcGetPenHandles(penh, 20);
+                PenHandle[] penh = new PenHandle[PenAPI.MAX_PENS];;
+                int length = PenAPI.pcGetPenHandles(penh, PenAPI.MAX_PENS);
 
                 for (int index = 0; index < length; index++)
                     penHandles.Add(penh[index]);
@@ -176,8 +176,8 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
         {
             try
             {
-                System.Text.StringBuilder stateBuffer = new System.Text.StringBuilder(26);
-                PenAPI.PenResponseCode responseCode = PenAPI.pcGetPenStateText(penState, stateBuffer, 25);
+                System.Text.StringBuilder stateBuffer = new System.Text.StringBuilder(PenAPI.MAX_PENSTATE_LEN + 1);
+                PenAPI.PenResponseCode responseCode = PenAPI.pcGetPenStateText(penState, stateBuffer, PenAPI.MAX_PENSTATE_LEN);
                 penStateText = stateBuffer.ToString();
                 return SmartpenExceptions.HandleResponse(responseCode);
             }

@@ -147,9 +147,9 @@ namespace Quabenor.DesktopSDK.PenComm.Interop
         {
             try
             {
-                System.Text.StringBuilder responseText = new System.Text.StringBuilder(51);
+                System.Text.StringBuilder responseText = new System.Text.StringBuilder(PenAPI.MAX_RESPONSETEXT_LEN + 1);
 
-                PenAPI.PenResponseCode responseCode = PenAPI.pcGetResponseText(penResponseCode, responseText, 50);
+                PenAPI.PenResponseCode responseCode = PenAPI.pcGetResponseText(penResponseCode, responseText, PenAPI.MAX_RESPONSETEXT_LEN);
 
                 penResponseText = responseText.ToString();
 
