@@ -94,7 +94,7 @@ namespace Quabenor.DesktopSDK.PenData
         {
             this.appName = appName;
             this.pen = penItem;
-            ReadPenItem();  
+            ReadInstances();  
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace Quabenor.DesktopSDK.PenData
         /// </summary>
         /// <exception cref="AFException">Describes errors that occurred.</exception>
         /// <exception cref="FormatException">Describes errors that occurred.</exception>
-        private void ReadPenItem()
+        private void ReadInstances()
         {
 	        instances = new List<InstanceItem>();
 	        AFFileContext afFileContext = pen.PenletData.Container.FileContext;

@@ -11,7 +11,7 @@ namespace Quabenor.DesktopSDK.PenData
 	{
 	    static String ManifestPath = "META-INF/MANIFEST.MF";
 	    
-	    Manifest mainfest;    // Handle for manifest of the container
+	    Manifest manifest;    // Handle for manifest of the container
 	    Document document;    // Handle for document container
 	    PenletData penlet;    // Handle for penlet data container
 	    AFFileContext afFileContext;  // Underline context of this container
@@ -21,7 +21,7 @@ namespace Quabenor.DesktopSDK.PenData
         /// </summary>
         public Manifest Manifest {
             get {
-                return mainfest;
+                return manifest;
             }
         }
         
@@ -67,12 +67,12 @@ namespace Quabenor.DesktopSDK.PenData
                 LSFile file = new LSFile(afFileContext, ManifestPath);
                 InputStream fis = new InputStream(file);
                 ContainerStream s = new ContainerStream(fis);
-                mainfest = new Manifest(s);
+                manifest = new Manifest(s);
                 s.Close();
             } catch (Exception e){
                 // ok to ignore exceptions
                 // use default manifest
-                mainfest = new Manifest();
+                manifest = new Manifest();
             }
         }
 
@@ -139,7 +139,7 @@ namespace Quabenor.DesktopSDK.PenData
 
             try {
                 cont.afFileContext = new AFFileContext(path, DocMountType.DocMountZip);
-                cont.mainfest = new Manifest();
+                cont.manifest = new Manifest();
             } catch (Exception e){
                 throw new IOException("Unable to create " + path);
             }
@@ -182,7 +182,7 @@ namespace Quabenor.DesktopSDK.PenData
             OutputStream fos = new OutputStream(file);
             ContainerStream s = new ContainerStream(fos);
             try {
-                mainfest.Write(s);
+                manifest.Write(s);
             } finally {
                 s.Close();
             }

@@ -80,9 +80,9 @@ namespace Quabenor.DesktopSDK.PenData
                     bytesread = inputstream.Read(buffer, count);
                 else
                 {
-                    byte[] colorbuf = new byte[count];
-                    bytesread = inputstream.Read(colorbuf, count);
-                    colorbuf.CopyTo(buffer, offset);
+                    byte[] tempbuf = new byte[count];
+                    bytesread = inputstream.Read(tempbuf, count);
+                    tempbuf.CopyTo(buffer, offset);
                 }
             }
             if (bytesread < 0)
@@ -110,9 +110,9 @@ namespace Quabenor.DesktopSDK.PenData
                     byteswrite = outputstream.Write(buffer, count);
                 else
                 {
-                    byte[] colorbuf = new byte[count];
-                    Array.Copy(buffer, offset, colorbuf, 0, count);
-                    byteswrite = outputstream.Write(colorbuf, count);
+                    byte[] tempbuf = new byte[count];
+                    Array.Copy(buffer, offset, tempbuf, 0, count);
+                    byteswrite = outputstream.Write(tempbuf, count);
                 }
             }
             if (byteswrite < 0)

@@ -74,14 +74,14 @@ namespace Quabenor.DesktopSDK.PenData
             	return base.ReadInt64();
             }
             
-            byte c1 = (byte)this.ReadByte();
-            byte c2 = (byte)this.ReadByte();
-            byte c3 = (byte)this.ReadByte();
-            byte c4 = (byte)this.ReadByte();
-            byte c5 = (byte)this.ReadByte();
-            byte c6 = (byte)this.ReadByte();
-            byte c7 = (byte)this.ReadByte();
-            byte c8 = (byte)this.ReadByte();
+            byte c1 = this.ReadByte();
+            byte c2 = this.ReadByte();
+            byte c3 = this.ReadByte();
+            byte c4 = this.ReadByte();
+            byte c5 = this.ReadByte();
+            byte c6 = this.ReadByte();
+            byte c7 = this.ReadByte();
+            byte c8 = this.ReadByte();
             byte[] b8 = {c8, c7, c6, c5, c4, c3, c2, c1};
             Int64 n = BitConverter.ToInt64(b8, 0);
             return n;
@@ -95,14 +95,14 @@ namespace Quabenor.DesktopSDK.PenData
             	return base.ReadUInt64();
             }
             
-            byte c1 = (byte)this.ReadByte();
-            byte c2 = (byte)this.ReadByte();
-            byte c3 = (byte)this.ReadByte();
-            byte c4 = (byte)this.ReadByte();
-            byte c5 = (byte)this.ReadByte();
-            byte c6 = (byte)this.ReadByte();
-            byte c7 = (byte)this.ReadByte();
-            byte c8 = (byte)this.ReadByte();
+            byte c1 = this.ReadByte();
+            byte c2 = this.ReadByte();
+            byte c3 = this.ReadByte();
+            byte c4 = this.ReadByte();
+            byte c5 = this.ReadByte();
+            byte c6 = this.ReadByte();
+            byte c7 = this.ReadByte();
+            byte c8 = this.ReadByte();
             byte[] b8 = {c8, c7, c6, c5, c4, c3, c2, c1};
             UInt64 n = BitConverter.ToUInt64(b8, 0);
             return n;

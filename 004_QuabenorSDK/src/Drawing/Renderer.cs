@@ -12,7 +12,6 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
     public class Renderer
     {
         private const int scale = 256;
-        private const int GfxImage = 2;
         private Document doc;
         private ImageCache cache = null;        // stores all book images for quick access
 
@@ -166,7 +165,7 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
             {
                 foreach (KeyValuePair<GraphicsId, GfxElement> pair in page.GraphicsCollection)
                 {
-                    if (pair.Value.GetTheType() == GfxImage)
+                    if (pair.Value.GetTheType() == GfxElement.Image)
                     {
                         if (!pair.Key.IsControl || drawControls)
                         {
@@ -396,13 +395,13 @@ namespace Quabenor.DesktopSDK.PenData.Drawing
                 {
                     if (stroke[i] != stroke[i + 1])
                     {
-                        wet[j++] = new Point((int)scale * stroke[i].X, (int)scale * stroke[i].Y);
+                        wet[j++] = new Point(scale * stroke[i].X, scale * stroke[i].Y);
                     }
 
                     i++;
                 }
 
-                wet[j++] = new Point((int)scale * stroke[i].X, (int)scale * stroke[i].Y);
+                wet[j++] = new Point(scale * stroke[i].X, scale * stroke[i].Y);
                 Point[] p = new Point[j];
                 nCount = j;
 
