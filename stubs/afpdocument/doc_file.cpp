@@ -49,7 +49,6 @@ struct File : AfpObject {
         while (name.size() > 1 && name.back() == '/') name.pop_back();
     }
     bool readOnly() { return ro || st->readOnly; }
-    std::string base() { return name.substr(name.rfind('/') + 1); }
 };
 
 struct FileIter : AfpObject { File dir; std::vector<std::string> names; size_t next = 0; FileIter(File* f) : dir(f->st, f->name, f->ro) {} };
@@ -192,7 +191,6 @@ int fileIsDirectory(void* h) { File* f = afp_as<File>(h); return f && f->st->isD
 int fileExists(void* h)
 {
     File* f = afp_as<File>(h);
-    std::string data;
     if (!f) return 0;
     if (f->st->mount == 0) { struct stat st; return stat(f->st->full(f->name).c_str(), &st) == 0; }
     return f->st->files.count(f->name) || f->st->isDir(f->name);

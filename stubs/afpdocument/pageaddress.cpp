@@ -17,7 +17,7 @@ extern "C" {
 bool paCheckPermission(uint64_t pa, int permission)
 {
     if (permission < 0 || permission >= 12) return 0;
-    return (int)((pa >> (pos[0] + permission)) & 1);
+    return (pa >> (pos[0] + permission)) & 1;
 }
 
 // The pages below the series are one linear count: segment, shelf, book and page are its digits.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Quabenor.DesktopSDK.AFP;
 using Xunit;
 using static Quabenor.DesktopSDK.Tests.Afp.DocumentTests;
