@@ -1,5 +1,5 @@
 // Stand-in for afpdocument_win32_dyn_2.5.0.0_20.dll (the maker's AFP document engine, not to be
-// had here): document info and property collections. Written from DocumentInfo.cs, Property.cs,
+// had here): document info and property collections. Written from DocumentInfo.cs, PropertyCollection.cs,
 // PropertyIterator.cs, PageTemplate.cs and PageInstance.cs alone. Both are saved as text, one
 // "key<TAB>value" a line (newlines and backslashes in values escaped): the document's info is
 // "info.txt" inside it; the property collection NAME of a page is "properties/NAME.txt" in the
