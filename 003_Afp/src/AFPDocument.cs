@@ -57,7 +57,7 @@ namespace Quabenor.DesktopSDK.AFP
         public AFDCoreDoc(string path, DocMountType mounttype, DocOpenMode mode)
         {
             ownsdata = true;
-            int ret = afdOpenVerbose(path, mounttype, mode, ref ptr);
+            afdOpenVerbose(path, mounttype, mode, ref ptr);
             if (ptr == System.IntPtr.Zero) { throw new AFPException("Object Construction Failed"); }
         }
 

@@ -67,7 +67,7 @@ namespace Quabenor.DesktopSDK.AFP {
         private static extern IntPtr piCreateTransactionList(IntPtr iptPI, ulong iullPenid);
 
         public IEnumerator GetEnumerator() {
-            return (IEnumerator) new TransactionEnumerator(this);
+            return new TransactionEnumerator(this);
         }
 
         public TransactionList(PageInstance pi, ulong penid) {

@@ -11,7 +11,7 @@ namespace Quabenor.DesktopSDK.AFP
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         static extern void gfxeDestroy(ref IntPtr iopptGfxElem);
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", CharSet = CharSet.Ansi, SetLastError = true)]
-        static extern int gfxeGetMemSize(IntPtr i);
+        static extern int gfxeGetMemSize(IntPtr iptGfxElem);
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", CharSet = CharSet.Ansi, SetLastError = true)]
         static extern int gfxeGetType(IntPtr iptGfxElem);
         [DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll", CharSet = CharSet.Ansi, SetLastError = true)]

@@ -9,7 +9,7 @@ namespace Quabenor.DesktopSDK.AFP {
         internal const long size15 = 32767;
         internal const long size16 = 65535;
         private const int zOrderBit = 48;
-        private const long zOrderMask = 9223090561878065152;
+        private const long zOrderMask = (size15 << zOrderBit);
 
         private long id;
         

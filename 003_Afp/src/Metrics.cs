@@ -55,7 +55,7 @@ namespace Quabenor.DesktopSDK.AFP
 			static private extern int metMM2AU(float iMM);
 
 		[DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll",CharSet=CharSet.Ansi,SetLastError=true)]
-			static private extern int metIN2AU(float iAU);
+			static private extern int metIN2AU(float iIN);
 
 		[DllImport("afpdocument_win32_dyn_2.5.0.0_20.dll",CharSet=CharSet.Ansi,SetLastError=true)]
 			static private extern int metPT2AU(float iPT);
@@ -80,7 +80,7 @@ namespace Quabenor.DesktopSDK.AFP
 		#region static "Functions wrapped"
 
 		public static int MM2AU(float mm) { return metMM2AU(mm); }
-		public static int IN2AU(float au) { return metIN2AU(au); }
+		public static int IN2AU(float inches) { return metIN2AU(inches); }
 		public static int PT2AU(float pt) { return metPT2AU(pt); }
 		public static int AD2AU(float ad) { return metAD2AU(ad); }
 		public static float AU2MM(int au) { return metAU2MM(au); }

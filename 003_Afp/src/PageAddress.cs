@@ -51,7 +51,7 @@ namespace Quabenor.DesktopSDK.AFP {
         public const int BookBitpos = 12;
         public const int PageBitpos = 0;
 
-        public const long PaMaskGetseries = (4503599627370495L << SeriesBitpos);
+        public const long PaMaskGetseries = (4095L << SeriesBitpos);
         public const long PaMaskGetsegment = (4095L << SegmentBitpos);
         public const long PaMaskGetshelf = (65535L << ShelfBitpos);
         public const long PaMaskGetbook = (4095L << BookBitpos);
